@@ -454,8 +454,8 @@ namespace SOLTATOR.FPWAF
         }
 
         /// <summary>
-        /// On disk only the File flag is honoured; Folder is ignored there. Inside archives both
-        /// flags pass through to the folder filter.
+        /// Lists the direct files, the direct subfolders or both, as the flags ask, of a disk folder
+        /// or of an archive folder. On disk the files come before the subfolders.
         /// </summary>
         public static FilePathWithArchiveFunctions GetFPWAFsFromFPWAFFolderWithFileFolder(
             FilePathWithArchiveFunction filePathWithArchiveFunction, SusieCenterControl susieCenterControl,
@@ -467,6 +467,9 @@ namespace SOLTATOR.FPWAF
                 var directoryInfo = new DirectoryInfo(filePathWithArchiveFunction.Path);
                 if ((fileFolderEnum & FileFolderEnum.File) == FileFolderEnum.File)
                     filePathWithArchiveFunctions.AddRange(GetFPWAFsFromFPWAFFolderWithFile(
+                        filePathWithArchiveFunction, susieCenterControl));
+                if ((fileFolderEnum & FileFolderEnum.Folder) == FileFolderEnum.Folder)
+                    filePathWithArchiveFunctions.AddRange(GetFPWAFsFromFPWAFFolderWithFolder(
                         filePathWithArchiveFunction, susieCenterControl));
             }
             else
@@ -957,16 +960,16 @@ namespace SOLTATOR.FPWAF
         }
 
         /// <summary>
-        /// Returns the part up to and including the last separator, or null if there is none. '\'
-        /// is tried first, so "x\y/z" gives "x\".
+        /// Returns the part up to and including the last separator, or null if there is none. '/'
+        /// is tried first, so "x\y/z" gives "x\y/".
         /// </summary>
         public static string GetDirectoryName(string path)
         {
-            int intaryDIndex = path.LastIndexOf('\\');
+            int intaryDIndex = path.LastIndexOf('/');
 
             if (intaryDIndex != -1)
                 return path.Substring(0, intaryDIndex + 1);
-            int intyenDIndex = path.LastIndexOf('/');
+            int intyenDIndex = path.LastIndexOf('\\');
             if (intyenDIndex != -1)
                 return path.Substring(0, intyenDIndex + 1);
             return null;
