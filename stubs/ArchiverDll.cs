@@ -194,7 +194,7 @@ namespace SOLTATOR.Compress.LCTP
             {
                 return format == "lzh" ? ReadLzhEntries(archive, specs) : ReadSharpCompressEntries(archive, specs);
             }
-            catch (Exception)
+            catch
             {
                 return null;
             }
