@@ -305,8 +305,9 @@ namespace SOLTATOR.FPWAF
 
         /// <summary>
         /// Returns a clone that points one level up. Disk paths use Path.GetDirectoryName. Archive
-        /// paths keep a trailing '/' so they still match the folder form used when listing, e.g.
-        /// "a/b/" becomes "a/".
+        /// paths use GetDirectoryName and keep their trailing separator so they still match the
+        /// folder form used when listing, e.g. "a/b/" becomes "a/"; a top-level entry gives a null
+        /// Path, the archive root.
         /// </summary>
         public static FilePathWithArchiveFunction GetFPAFFromFPAFWithUpFolder(
             FilePathWithArchiveFunction filePathWithArchiveFunction)
@@ -316,11 +317,11 @@ namespace SOLTATOR.FPWAF
             if (filePathWithArchiveFunction.LibraryPath == null)
                 fPAF.Path = Path.GetDirectoryName(filePathWithArchiveFunction.Path);
             else if (filePathWithArchiveFunction.TTFACCFileType == TTFACCFileType.ArchiveFile)
-                fPAF.Path = Path.GetDirectoryName(filePathWithArchiveFunction.Path) + '/';
+                fPAF.Path = GetDirectoryName(filePathWithArchiveFunction.Path);
             else
                 fPAF.Path =
-                    Path.GetDirectoryName(filePathWithArchiveFunction.Path.Substring(0,
-                        filePathWithArchiveFunction.Path.Length - 1)) + '/';
+                    GetDirectoryName(filePathWithArchiveFunction.Path.Substring(0,
+                        filePathWithArchiveFunction.Path.Length - 1));
 
             return fPAF;
         }

@@ -68,6 +68,10 @@ namespace SOLTATOR.FPWAF.Tests
             Assert.Equal("sub", sub.FileName);
             Assert.Equal(new[] { "sub/inner.txt" }, Paths(inSub));
             Assert.Equal("sub/", FilePathControl.GetFPAFFromFPAFWithUpFolder(inSub[0]).Path);
+            Assert.Equal(Paths(root), Paths(FilePathControl.GetFPWAFsFromFPWAFFolderWithFileFolder(
+                FilePathControl.GetFPAFFromFPAFWithUpFolder(sub), null, fileFolder)));
+            Assert.Equal(Paths(root), Paths(FilePathControl.GetFPWAFsFromFPWAFFolderWithFileFolder(
+                FilePathControl.GetFPAFFromFPAFWithUpFolder(Entry("x.zip", "top.txt")), null, fileFolder)));
         }
 
         [Fact]
