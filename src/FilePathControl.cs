@@ -227,13 +227,16 @@ namespace SOLTATOR.FPWAF
                                     m_FileCopySusieFail(fPWAF);
                                 continue;
                             }
-                            var writeFStream = new FileStream(writeFilePath, FileMode.Create);
-                            var writeBinaryW = new BinaryWriter(writeFStream);
-                            writeBinaryW.Write(writeBytes);
-                            // The writer is closed before the stream. If Write throws, neither is
-                            // closed here; the catch only raises the Fail event.
-                            writeBinaryW.Close();
-                            writeFStream.Close();
+                            using (var writeFStream = new FileStream(writeFilePath, FileMode.Create))
+                            {
+                                var writeBinaryW = new BinaryWriter(writeFStream);
+                                writeBinaryW.Write(writeBytes);
+                                // The writer is closed before the stream. If Write throws, the
+                                // using block still closes the stream before the catch raises the
+                                // Fail event.
+                                writeBinaryW.Close();
+                                writeFStream.Close();
+                            }
                             if (m_FileCopySusieSuccess != null)
                                 m_FileCopySusieSuccess(fPWAF);
                         }
