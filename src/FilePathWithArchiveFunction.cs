@@ -4,7 +4,7 @@ using SOLTATOR.CommonClass;
 namespace SOLTATOR.FPWAF
 {
 	///<summary>
-	///Summary description for FilePathWithArchivingFunction.
+	///Summary description for FilePathWithArchiveFunction.
 	///</summary>
 	[Serializable]
 	public class FilePathWithArchiveFunction : ICloneable
@@ -167,22 +167,20 @@ namespace SOLTATOR.FPWAF
 		/// </summary>
 		public object Clone()
 		{
-			#region
-			FilePathWithArchiveFunction FilePathWithArchiveFunction2 = new FilePathWithArchiveFunction();
+			FilePathWithArchiveFunction clone = new FilePathWithArchiveFunction();
 			// Strings are immutable and the rest are value types, so this copy shares nothing
 			// mutable with the source.
-			FilePathWithArchiveFunction2.dateTime = dateTime;
-			FilePathWithArchiveFunction2.fileName = fileName;
-			FilePathWithArchiveFunction2.fileNum = fileNum;
-			FilePathWithArchiveFunction2.fileSize = fileSize;
-			FilePathWithArchiveFunction2.fileType = fileType;
-			FilePathWithArchiveFunction2.libraryPath = libraryPath;
-			FilePathWithArchiveFunction2.path = path;
-			FilePathWithArchiveFunction2.position = position;
-			FilePathWithArchiveFunction2.susieControlIndex = susieControlIndex;
-			FilePathWithArchiveFunction2.susieArchive = susieArchive;
-			return FilePathWithArchiveFunction2;
-			#endregion
+			clone.dateTime = dateTime;
+			clone.fileName = fileName;
+			clone.fileNum = fileNum;
+			clone.fileSize = fileSize;
+			clone.fileType = fileType;
+			clone.libraryPath = libraryPath;
+			clone.path = path;
+			clone.position = position;
+			clone.susieControlIndex = susieControlIndex;
+			clone.susieArchive = susieArchive;
+			return clone;
 		}
 		
 	}

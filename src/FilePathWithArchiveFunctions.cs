@@ -81,12 +81,12 @@ namespace SOLTATOR.FPWAF
 		/// </summary>
 		public object Clone()
 		{
-			FilePathWithArchiveFunctions FilePathWithArchiveFunctions2 = new FilePathWithArchiveFunctions();
+			FilePathWithArchiveFunctions clone = new FilePathWithArchiveFunctions();
 			foreach(FilePathWithArchiveFunction filePathWithArchiveFunction in filePathWithArchiveFunctions)
 			{
-				FilePathWithArchiveFunctions2.AppendFilePathWithArchiveFunction(filePathWithArchiveFunction);
+				clone.AppendFilePathWithArchiveFunction(filePathWithArchiveFunction);
 			}
-			return FilePathWithArchiveFunctions2;
+			return clone;
 		}
 
 
