@@ -56,31 +56,28 @@ namespace SOLTATOR.FPWAF
         public static void FileCopyFromfPWAF(string copyFolder, FilePathWithArchiveFunctions fPWAFs,
             SusieCenterControl susieCenterControl, IntPtr handle)
         {
-            var fPWAFsFilesystem = new FilePathWithArchiveFunctions();
-            var fPWAFsArchiveFile = new FilePathWithArchiveFunctions();
-            var fPWAFsArchiveInSide = new FilePathWithArchiveFunctions();
+            var fPWAFsArchive = new FilePathWithArchiveFunctions();
             var hashtable = new Hashtable();
 
-            var fPWAFsItems = new FilePathWithArchiveFunctions();
+            var fPWAFsFilesystem = new FilePathWithArchiveFunctions();
 
             // Partition by LibraryPath, not by type: any item with a LibraryPath is treated as
             // something inside an archive.
             foreach (FilePathWithArchiveFunction copyItem in fPWAFs)
             {
                 if (copyItem.LibraryPath == null)
-                    fPWAFsItems.AppendFilePathWithArchiveFunction(copyItem);
-                else
                     fPWAFsFilesystem.AppendFilePathWithArchiveFunction(copyItem);
+                else
+                    fPWAFsArchive.AppendFilePathWithArchiveFunction(copyItem);
             }
 
-            // Folders inside archives carry ArchiveFolder; plain entries carry ArchiveFile. The
-            // variable names are swapped relative to what each list holds.
-            fPWAFsArchiveFile = GetFPWAFsFomrFPWAFsFromTTFACCFileType(fPWAFsFilesystem,
+            // Folders inside archives carry ArchiveFolder; plain entries carry ArchiveFile.
+            var fPWAFsArchiveFolder = GetFPWAFsFomrFPWAFsFromTTFACCFileType(fPWAFsArchive,
                 TTFACCFileType.ArchiveFolder);
-            fPWAFsArchiveInSide = GetFPWAFsFomrFPWAFsFromTTFACCFileType(fPWAFsFilesystem,
+            var fPWAFsArchiveInSide = GetFPWAFsFomrFPWAFsFromTTFACCFileType(fPWAFsArchive,
                 TTFACCFileType.ArchiveFile);
 
-            foreach (FilePathWithArchiveFunction folderItem in fPWAFsArchiveFile)
+            foreach (FilePathWithArchiveFunction folderItem in fPWAFsArchiveFolder)
             {
                 // Every item here already has a LibraryPath from the partition above, so this test
                 // always passes.
@@ -252,9 +249,9 @@ namespace SOLTATOR.FPWAF
                 }
             }
 
-            var pathsArr = new string[fPWAFsItems.Count];
+            var pathsArr = new string[fPWAFsFilesystem.Count];
             int intI = 0;
-            foreach (FilePathWithArchiveFunction fPWAF in fPWAFsItems)
+            foreach (FilePathWithArchiveFunction fPWAF in fPWAFsFilesystem)
                 pathsArr[intI++] = fPWAF.Path;
             // The shell copy is skipped when there are no disk items, so an empty path array is
             // never passed to it.
