@@ -741,33 +741,33 @@ namespace SOLTATOR.FPWAF
         public static FilePathWithArchiveFunctions GetFilePathWithArchiveFunctionsFromSusieArchiveLibraryFile(
             string libraryPath, SusieCenterControl susieCenterControl)
         {
-            int paramInt = susieCenterControl.ArchiveIsSupported(libraryPath);
+            int susieControlIndex = susieCenterControl.ArchiveIsSupported(libraryPath);
 
-            if (paramInt == -1)
+            if (susieControlIndex == -1)
                 return null;
 
             var filePathWithArchiveFunctions = new FilePathWithArchiveFunctions();
-            var kkkInfo = default(SusieCenterControl.SusieFileInfo);
+            var susieFileInfo = default(SusieCenterControl.SusieFileInfo);
 
             // Open must come before the indexed GetArchiveInfo calls, and Close after the last
             // one.
-            SusieCenterControl.SOLTATORCenterControl_OpenArchiveInfoFromFile(paramInt, libraryPath);
+            SusieCenterControl.SOLTATORCenterControl_OpenArchiveInfoFromFile(susieControlIndex, libraryPath);
 
             var intI = 0;
             while (true)
             {
-                SusieCenterControl.SOLTATORCenterControl_GetArchiveInfo(paramInt, ref kkkInfo, intI);
-                if (kkkInfo.method == "") break;
+                SusieCenterControl.SOLTATORCenterControl_GetArchiveInfo(susieControlIndex, ref susieFileInfo, intI);
+                if (susieFileInfo.method == "") break;
                 var filePathWithArchiveFunction = new FilePathWithArchiveFunction();
                 filePathWithArchiveFunction.WriteTime =
-                    new DateTime(1970, 1, 1, 9, 0, 0).AddSeconds(kkkInfo.timestamp);
+                    new DateTime(1970, 1, 1, 9, 0, 0).AddSeconds(susieFileInfo.timestamp);
                 filePathWithArchiveFunction.LibraryPath = libraryPath;
-                filePathWithArchiveFunction.Path = kkkInfo.path + kkkInfo.filename;
-                filePathWithArchiveFunction.FileName = kkkInfo.filename;
+                filePathWithArchiveFunction.Path = susieFileInfo.path + susieFileInfo.filename;
+                filePathWithArchiveFunction.FileName = susieFileInfo.filename;
                 // Position and SusieControlIndex are kept because GetByteFromSusieArchive needs
                 // both to read this entry later.
-                filePathWithArchiveFunction.Position = kkkInfo.position;
-                filePathWithArchiveFunction.SusieControlIndex = paramInt;
+                filePathWithArchiveFunction.Position = susieFileInfo.position;
+                filePathWithArchiveFunction.SusieControlIndex = susieControlIndex;
                 filePathWithArchiveFunction.SusieArchive = true;
 
                 if ((filePathWithArchiveFunction.Path[filePathWithArchiveFunction.Path.Length - 1] == '/') ||
@@ -779,7 +779,7 @@ namespace SOLTATOR.FPWAF
                 intI++;
             }
 
-            SusieCenterControl.SOLTATORCenterControl_CloseArchiveInfo(paramInt);
+            SusieCenterControl.SOLTATORCenterControl_CloseArchiveInfo(susieControlIndex);
 
             return filePathWithArchiveFunctions;
         }
