@@ -891,8 +891,8 @@ namespace SOLTATOR.FPWAF
 
             string fileNameInside;
 
-            int intaryDIndex;
-            int intyenDIndex;
+            int slashIndex;
+            int backslashIndex;
 
             foreach (FilePathWithArchiveFunction filePathWithArchiveFunction in filePathWithArchiveFunctions)
             {
@@ -904,17 +904,17 @@ namespace SOLTATOR.FPWAF
                 {
                     fileNameInside = filePathWithArchiveFunction.Path.Substring(folderPath.Length);
 
-                    intaryDIndex = fileNameInside.IndexOf('/');
-                    intyenDIndex = fileNameInside.IndexOf('\\');
+                    slashIndex = fileNameInside.IndexOf('/');
+                    backslashIndex = fileNameInside.IndexOf('\\');
 
                     string relativePath;
 
                     // '/' is looked up before '\'. In a name holding both, '/' decides the child
                     // folder even when '\' comes first.
-                    if (intaryDIndex != -1)
-                        relativePath = fileNameInside.Substring(0, intaryDIndex + 1);
-                    else if (intyenDIndex != -1)
-                        relativePath = fileNameInside.Substring(0, intyenDIndex + 1);
+                    if (slashIndex != -1)
+                        relativePath = fileNameInside.Substring(0, slashIndex + 1);
+                    else if (backslashIndex != -1)
+                        relativePath = fileNameInside.Substring(0, backslashIndex + 1);
                     else
                     {
                         // A direct entry is only returned when it is a file; a folder record with
@@ -966,13 +966,13 @@ namespace SOLTATOR.FPWAF
         /// </summary>
         public static string GetDirectoryName(string path)
         {
-            int intaryDIndex = path.LastIndexOf('/');
+            int slashIndex = path.LastIndexOf('/');
 
-            if (intaryDIndex != -1)
-                return path.Substring(0, intaryDIndex + 1);
-            int intyenDIndex = path.LastIndexOf('\\');
-            if (intyenDIndex != -1)
-                return path.Substring(0, intyenDIndex + 1);
+            if (slashIndex != -1)
+                return path.Substring(0, slashIndex + 1);
+            int backslashIndex = path.LastIndexOf('\\');
+            if (backslashIndex != -1)
+                return path.Substring(0, backslashIndex + 1);
             return null;
         }
 
