@@ -283,11 +283,11 @@ namespace SOLTATOR.FPWAF
         /// </summary>
         private static string MakeResponseFilePath(FilePathWithArchiveFunctions fPWAFsArchiveFile)
         {
-            string repsPath = Path.GetDirectoryName(Application.ExecutablePath) + "\\response2.lst";
-            Stream repsStream = File.Open(repsPath, FileMode.Create);
+            string respPath = Path.GetDirectoryName(Application.ExecutablePath) + "\\response2.lst";
+            Stream respStream = File.Open(respPath, FileMode.Create);
             // Written in shift_jis so the extractor libraries read entry names in the same code
             // page they reported them in.
-            var repsStreamWriter = new StreamWriter(repsStream, Encoding.GetEncoding("shift_jis"));
+            var respStreamWriter = new StreamWriter(respStream, Encoding.GetEncoding("shift_jis"));
             foreach (FilePathWithArchiveFunction o in fPWAFsArchiveFile)
             {
                 string writeString;
@@ -297,10 +297,10 @@ namespace SOLTATOR.FPWAF
                     writeString = StaticFunctions.GetZipStringConv(o.Path);
                 else
                     writeString = o.Path;
-                repsStreamWriter.WriteLine("\"" + writeString + "\"");
+                respStreamWriter.WriteLine("\"" + writeString + "\"");
             }
-            repsStreamWriter.Close();
-            return repsPath;
+            respStreamWriter.Close();
+            return respPath;
         }
 
         /// <summary>
