@@ -707,7 +707,7 @@ namespace SOLTATOR.FPWAF
                 do
                 {
                     var filePathWithArchiveFunction = new FilePathWithArchiveFunction();
-                    var buff = new System.Text.StringBuilder(1024);
+                    var buff = new StringBuilder(1024);
 
                     RAR.UnrarGetFileName(hArcData, buff, 1024);
                     uint writeTime = RAR.UnrarGetWriteTime(hArcData);
@@ -922,8 +922,7 @@ namespace SOLTATOR.FPWAF
                         if ((filePathWithArchiveFunction.TTFACCFileType == TTFACCFileType.ArchiveFile) &&
                             ((fileFolderEnum & FileFolderEnum.File) == FileFolderEnum.File))
                         {
-                            var fPWAF = new FilePathWithArchiveFunction();
-                            fPWAF = filePathWithArchiveFunction.Clone() as FilePathWithArchiveFunction;
+                            var fPWAF = filePathWithArchiveFunction.Clone() as FilePathWithArchiveFunction;
                             returnFilePathWithArchiveFunctions.AppendFilePathWithArchiveFunction(fPWAF);
                         }
                         continue;
